@@ -50,6 +50,12 @@ namespace Tests
             Assert.Equal(21, status.checkPage());
             Assert.False(status.getbitlist(7, 20));
             Assert.True(status.getbitlist(6, 20));
+
+            status = Activator.CreateInstance(part, 16);
+            status.setbitlist(12, 20, false, true);
+            status.setbitlist(11, 20, false, true);
+            Assert.True(status.getbitlist(12, 20));
+            Assert.False(status.getbitlist(11, 20));
         }
 
         [Theory]

@@ -50,7 +50,7 @@ namespace Atmel_Stimuli_Creator
             errorLabel.Visibility = Visibility.Hidden;
 
             // Restore usability of bottom button
-            createBtn.IsEnabled = true;
+            createBtn.IsEnabled = registerSelection.SelectedIndex != -1;
 
             // Convert user inputs to 
             Double.TryParse(MHz.Text.ToString(), out selectedMhz);
@@ -98,8 +98,8 @@ namespace Atmel_Stimuli_Creator
                 Double.TryParse(this.stepSize.Text, out tmp);
                 // The labels show the step in the unit the user typed, and a page spans 20 steps.
                 // For example, page start 20 with a 5 ms step shows 100 ms to 200 ms.
-                this.stepStart.Text = (this.pageStart * tmp) + " " + seconds.Text;
-                this.stepStop.Text = ((this.pageStart + 20) * tmp) + " " + seconds.Text;
+                this.stepStart.Text = (this.pageStart * tmp) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
+                this.stepStop.Text = ((this.pageStart + 20) * tmp) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
             }
 
             
@@ -325,7 +325,7 @@ namespace Atmel_Stimuli_Creator
 
         private void registerSelection_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (registerSelection.SelectedIndex != -1)
+            if (registerSelection.SelectedIndex != -1 && errorLabel.Visibility != Visibility.Visible)
             {
                 this.createBtn.IsEnabled = true;
             }

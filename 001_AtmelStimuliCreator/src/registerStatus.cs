@@ -12,7 +12,7 @@ namespace Atmel_Stimuli_Creator
     {
         List<List<Boolean>> _bitlist = new List<List<Boolean>>();
         /// <summary>
-        /// Appended steps always hold 8 entries, whatever this count is.
+        /// Number of bits in every step, including appended ones.
         /// </summary>
         int _bitCnt = 8;
 
@@ -57,7 +57,7 @@ namespace Atmel_Stimuli_Creator
             if (_bitlist.Count <= timePos)
             {
                 List<bool> newTime = new List<bool>();
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < _bitCnt; i++)
                 {
                     newTime.Add(false);
                 }
@@ -80,7 +80,7 @@ namespace Atmel_Stimuli_Creator
             if (_bitlist.Count <= timePos)
             {
                 List<bool> newTime = new List<bool>();
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < _bitCnt; i++)
                 {
                     newTime.Add(defaultState);
                 }

@@ -36,7 +36,7 @@ namespace Stimuli_Creator
             // window, before these controls exist.
             if (registerSelection == null || seconds == null || stepSize == null || errorLabel == null) return;
 
-            createBtn.IsEnabled = true;
+            createBtn.IsEnabled = registerSelection.SelectedIndex != -1;
 
             double.TryParse(MHz.Text.ToString(), out selectedMhz);
             // This is the clock period in seconds. For example, 1 MHz gives 1e-6 s.
@@ -66,8 +66,8 @@ namespace Stimuli_Creator
             double pageStop = 0; double.TryParse(stepSize.Text, out pageStop);
             // The labels use the step size in the chosen unit, not cycles. A page spans 20 steps,
             // so with a step of 2 ms, page 20 shows 40 to 80 ms.
-            stepStart.Text = (pageStart * pageStop).ToString() + " " + seconds.Text.ToString();
-            stepStop.Text = ((pageStart + 20) * pageStop).ToString() + " " + seconds.Text.ToString();
+            stepStart.Text = (pageStart * pageStop).ToString() + " " + ((ComboBoxItem)seconds.SelectedItem).Content.ToString();
+            stepStop.Text = ((pageStart + 20) * pageStop).ToString() + " " + ((ComboBoxItem)seconds.SelectedItem).Content.ToString();
         }
 
         // Create stimili now. Open a dialog for name and path first
@@ -282,7 +282,7 @@ namespace Stimuli_Creator
         }
 
         /// <summary>
-        /// Only the initial 20 steps use bitCnt.
+        /// Every step, including appended ones, holds bitCnt bits.
         /// </summary>
         public registerStatus(int bitCnt)
         {
@@ -303,8 +303,7 @@ namespace Stimuli_Creator
             if (_bitlist.Count <= timePos)
             {
                 List<bool> tmpList = new List<bool>();
-                // New entries always get 8 bits, even when _bitCnt is different.
-                for (int _bit = 0; _bit < 8; _bit++)
+                for (int _bit = 0; _bit < _bitCnt; _bit++)
                     tmpList.Add(false);
                 _bitlist.Add(tmpList);
             }
@@ -320,7 +319,7 @@ namespace Stimuli_Creator
             if (_bitlist.Count <= timePos)
             {
                 List<bool> tmpList = new List<bool>();
-                for (int _bit = 0; _bit < 8; _bit++)
+                for (int _bit = 0; _bit < _bitCnt; _bit++)
                     tmpList.Add(defaultState);
                 _bitlist.Add(tmpList);
             }
