@@ -21,7 +21,7 @@ namespace Atmel_Stimuli_Creator
             for(int i = 0; i < 20; i++)
             {
                 List<Boolean> mList = new List<Boolean>();
-                for (int n = 0; n < 8; n++)
+                for (int n = 0; n < _bitCnt; n++)
                 {
                     mList.Add(false);
                 }

@@ -273,7 +273,7 @@ namespace Stimuli_Creator
             for (int time = 0; time < 20; time++)
             {
                 List<bool> tmpList = new List<bool>();
-                for (int bit = 0; bit < 8; bit++)
+                for (int bit = 0; bit < _bitCnt; bit++)
                 {
                     tmpList.Add(false);
                 }
