@@ -53,7 +53,7 @@ namespace Atmel_Stimuli_Creator
             createBtn.IsEnabled = registerSelection.SelectedIndex != -1;
 
             // Convert user inputs to 
-            Double.TryParse(MHz.Text.ToString(), out selectedMhz);
+            Double.TryParse(MHz.Text, out selectedMhz);
             // Seconds per clock cycle, e.g. 1 MHz gives 1e-6 s. If the text does not parse,
             // selectedMhz is 0, the period becomes infinity, and every nonzero step is reported as
             // too small.
@@ -288,10 +288,9 @@ namespace Atmel_Stimuli_Creator
 
         void lineUpdate(object sender, RoutedEventArgs e, int _time, int _bit)
         {
-            Line mLine = new Line();
             // Skips the 8 rectangles and then indexes by time and bit. For example, time 2, bit 3
             // gives child 8+16+3=27.
-            mLine = (Line)((Canvas)sender).Children[8 + (8 * _time) + _bit];
+            Line mLine = (Line)((Canvas)sender).Children[8 + (8 * _time) + _bit];
 
             mLine.X1 = _time * 50 + 10;
             mLine.X2 = _time * 50 + 60;

@@ -38,7 +38,7 @@ namespace Stimuli_Creator
 
             createBtn.IsEnabled = registerSelection.SelectedIndex != -1;
 
-            double.TryParse(MHz.Text.ToString(), out selectedMhz);
+            double.TryParse(MHz.Text, out selectedMhz);
             // This is the clock period in seconds. For example, 1 MHz gives 1e-6 s.
             period = 1 / (selectedMhz * 1e6);
 
@@ -66,8 +66,8 @@ namespace Stimuli_Creator
             double pageStop = 0; double.TryParse(stepSize.Text, out pageStop);
             // The labels use the step size in the chosen unit, not cycles. A page spans 20 steps,
             // so with a step of 2 ms, page 20 shows 40 to 80 ms.
-            stepStart.Text = (pageStart * pageStop).ToString() + " " + ((ComboBoxItem)seconds.SelectedItem).Content.ToString();
-            stepStop.Text = ((pageStart + 20) * pageStop).ToString() + " " + ((ComboBoxItem)seconds.SelectedItem).Content.ToString();
+            stepStart.Text = (pageStart * pageStop) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
+            stepStop.Text = ((pageStart + 20) * pageStop) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
         }
 
         // Create stimili now. Open a dialog for name and path first
@@ -201,8 +201,8 @@ namespace Stimuli_Creator
                 // Both page buttons share this handler, so the labels are refreshed after either
                 // one moves the page.
                 double pageStop = 0; double.TryParse(stepSize.Text, out pageStop);                                                      // updating start and stop times for the canvas
-                stepStart.Text = (pageStart * pageStop).ToString() + " " + seconds.Text.ToString();
-                stepStop.Text = ((pageStart + 20) * pageStop).ToString() + " " + seconds.Text.ToString();
+                stepStart.Text = (pageStart * pageStop) + " " + seconds.Text;
+                stepStop.Text = ((pageStart + 20) * pageStop) + " " + seconds.Text;
         }
 
         /// <summary>
@@ -210,10 +210,9 @@ namespace Stimuli_Creator
         /// </summary>
         private void lineUpdate(object sender, RoutedEventArgs e, int _time, int _bit)               //passing whichever line on the canvas that needs to be updated (maintains project integrity)
         {
-            Line tmpLine = new Line();
             // The first eight canvas children are the row rectangles. canvasFormat then adds eight
             // lines per time column, in time order, so time 2, bit 3 is child 8 + 16 + 3 = 27.
-            tmpLine = (Line)((Canvas)sender).Children[8 + 8 * _time + _bit];
+            Line tmpLine = (Line)((Canvas)sender).Children[8 + 8 * _time + _bit];
             tmpLine.X1 = _time * 50 + 10;
             tmpLine.X2 = _time * 50 + 60;
             // A low bit draws at the bottom of its row (+80) and a high bit at the top (+20).
