@@ -94,12 +94,12 @@ namespace Atmel_Stimuli_Creator
                 step = (int)(stepTime / period);
 
                 Debug.WriteLine(this.stepTime);
-                double tmp = 0;
-                Double.TryParse(this.stepSize.Text, out tmp);
+                double stepSizeValue = 0;
+                Double.TryParse(this.stepSize.Text, out stepSizeValue);
                 // The labels show the step in the unit the user typed, and a page spans 20 steps.
                 // For example, page start 20 with a 5 ms step shows 100 ms to 200 ms.
-                this.stepStart.Text = (this.pageStart * tmp) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
-                this.stepStop.Text = ((this.pageStart + 20) * tmp) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
+                this.stepStart.Text = (this.pageStart * stepSizeValue) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
+                this.stepStop.Text = ((this.pageStart + 20) * stepSizeValue) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
             }
 
             
@@ -132,27 +132,27 @@ namespace Atmel_Stimuli_Creator
                         write.WriteLine(this.loopCount.Text);
                     }
 
-                    int tmp=0;
-                    int lastBitValue=0;
+                    int registerValue=0;
+                    int lastRegisterValue=0;
                     int lastCycle = 0;
                     // Write all register commands
                     for (int i=0; i < this.stimuliPoints.checkPage(); i++)
                     {
-                        lastBitValue = tmp;
-                        tmp = 0;
+                        lastRegisterValue = registerValue;
+                        registerValue = 0;
                         // Get bitvalue
                         for(int j=0; j < 8; j++)
                         {
                             // Bit j adds 2^j, so bits 0 and 2 set give 5.
                             if (this.stimuliPoints.getbitlist(j, i))
                             {
-                                tmp += (int)Math.Pow(2, j);
+                                registerValue += (int)Math.Pow(2, j);
                             }
                         }
 
-                        // Only changes are written. Because tmp starts at 0, an all-low first step
-                        // writes nothing.
-                        if (lastBitValue != tmp)
+                        // Only changes are written. Because registerValue starts at 0, an all-low
+                        // first step writes nothing.
+                        if (lastRegisterValue != registerValue)
                         {
                             // The wait is measured from the previous write. For example, with 1000
                             // cycles per step and a change at step 3 after a write at step 0, this
@@ -160,7 +160,7 @@ namespace Atmel_Stimuli_Creator
                             if(0 != (i*step) - lastCycle)
                                 write.WriteLine("#" + ((i * step) - lastCycle));
                           
-                            write.WriteLine(this.registerSelection.Text + " = " + tmp);
+                            write.WriteLine(this.registerSelection.Text + " = " + registerValue);
                           
                             lastCycle = (i*step);
                         }
@@ -279,10 +279,10 @@ namespace Atmel_Stimuli_Creator
             }
 
             // Update timestamps
-            double tmp = 0;
-            Double.TryParse(this.stepSize.Text, out tmp);
-            this.stepStart.Text = (this.pageStart * tmp) + " " + seconds.Text;
-            this.stepStop.Text = ((this.pageStart + 20) * tmp) + " " + seconds.Text;
+            double stepSizeValue = 0;
+            Double.TryParse(this.stepSize.Text, out stepSizeValue);
+            this.stepStart.Text = (this.pageStart * stepSizeValue) + " " + seconds.Text;
+            this.stepStop.Text = ((this.pageStart + 20) * stepSizeValue) + " " + seconds.Text;
 
         }
 

@@ -63,11 +63,11 @@ namespace Stimuli_Creator
             // 1e-3 / 1e-6 = 1000 cycles.
             step = (int)(stepTime / period);
 
-            double pageStop = 0; double.TryParse(stepSize.Text, out pageStop);
+            double stepSizeValue = 0; double.TryParse(stepSize.Text, out stepSizeValue);
             // The labels use the step size in the chosen unit, not cycles. A page spans 20 steps,
             // so with a step of 2 ms, page 20 shows 40 to 80 ms.
-            stepStart.Text = (pageStart * pageStop) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
-            stepStop.Text = ((pageStart + 20) * pageStop) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
+            stepStart.Text = (pageStart * stepSizeValue) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
+            stepStop.Text = ((pageStart + 20) * stepSizeValue) + " " + ((ComboBoxItem)seconds.SelectedItem).Content;
         }
 
         // Create stimili now. Open a dialog for name and path first
@@ -91,13 +91,13 @@ namespace Stimuli_Creator
                     if ((bool)loopSelection.IsChecked) { file.Write("$repeat "); file.WriteLine(loopCount.Text); }                        // Check if user has loop enabled and prepare for it   
 
                     // registerValue starts at 0, so a first step whose value is 0 writes nothing.
-                    int registerValue = 0, displacement = 0, holder;
+                    int registerValue = 0, lastCycle = 0, lastRegisterValue;
 
                     // Every stored time step is exported, including steps on pages the user never
                     // drew on.
                     for (int time = 0; time < stimuliPoints.checkPage(); time++)
                     {
-                        holder = registerValue;
+                        lastRegisterValue = registerValue;
                         registerValue = 0;
 
                         for (int bit = 0; bit < 8; bit++)
@@ -106,17 +106,17 @@ namespace Stimuli_Creator
                             if (stimuliPoints.getbitlist(bit, time))                                                                        // data = 2^bit if the current bit is set. data = 0 if not
                                 registerValue += (int)Math.Pow(2, bit);
                         }
-                        if (holder != registerValue)                                                                                        // If the register value has changed, save it
+                        if (lastRegisterValue != registerValue)                                                                             // If the register value has changed, save it
                         {
                             // The delay line counts cycles since the last write. For example, with
                             // step = 1000, a change at time 5 after one at time 2 writes "#3000".
-                            if (time * step - displacement != 0)                                                                             // Check if there has been a delay since the last bit change
-                                file.WriteLine("#" + ((time * step) - displacement));                                                       // If yes, then add those lines
+                            if (time * step - lastCycle != 0)                                                                                // Check if there has been a delay since the last bit change
+                                file.WriteLine("#" + ((time * step) - lastCycle));                                                          // If yes, then add those lines
 
                             file.WriteLine(registerSelection.Text + " = " + registerValue);                                                 // Save and remember the cycle of this change
                             // This is the cycle of the latest write, which the next delay is
                             // measured from.
-                            displacement = time * step;
+                            lastCycle = time * step;
                         }
                     }
                     if ((bool)loopSelection.IsChecked)
@@ -200,9 +200,9 @@ namespace Stimuli_Creator
 
                 // Both page buttons share this handler, so the labels are refreshed after either
                 // one moves the page.
-                double pageStop = 0; double.TryParse(stepSize.Text, out pageStop);                                                      // updating start and stop times for the canvas
-                stepStart.Text = (pageStart * pageStop) + " " + seconds.Text;
-                stepStop.Text = ((pageStart + 20) * pageStop) + " " + seconds.Text;
+                double stepSizeValue = 0; double.TryParse(stepSize.Text, out stepSizeValue);                                            // updating start and stop times for the canvas
+                stepStart.Text = (pageStart * stepSizeValue) + " " + seconds.Text;
+                stepStop.Text = ((pageStart + 20) * stepSizeValue) + " " + seconds.Text;
         }
 
         /// <summary>
