@@ -4,8 +4,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Both programs hold the pattern in a registerStatus class of the same shape: 001's in
-    /// registerStatus.cs, 002's at the end of MainWindow.xaml.cs. Each test runs on both.
+    /// Both programs hold the pattern in a registerStatus class of the same shape:
+    /// Atmel_Stimuli_Creator's in registerStatus.cs, Stimuli_Creator's at the end of
+    /// MainWindow.xaml.cs. Each test runs on both.
     /// </summary>
     public class RegisterStatusTests
     {
